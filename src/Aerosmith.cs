@@ -69,7 +69,7 @@ namespace BizarreJoJoStands
                 Shout("CO2 DETECTED");
                 Lunge(to);
                 Volley(ProjectileKind.Tracer, to, 30f, 4);
-            }, () => EnemyWithin(RadarRange));
+            }, EnemyWithin(RadarRange));
             AddAbility("Bomb", 8f, dir =>
             {
                 Lunge(dir);

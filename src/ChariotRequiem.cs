@@ -80,7 +80,7 @@ namespace BizarreJoJoStands
                     if (targets[i] != player) StandNet.SendStun(targets[i], 0.8f);
                 }
                 StandNet.SendShout(Pos + Vector2.up * 2.6f, "CHARIOT REQUIEM", new Color(0.8f, 0.7f, 1f), 8f);
-            }, () => EnemyWithin(14f));
+            }, EnemyWithin(14f));
             AddAbility("Sleep", 16f, dir =>
             {
                 Ring(Pos, 0.5f, 7f, 0.7f, false);
@@ -90,7 +90,7 @@ namespace BizarreJoJoStands
                     StandNet.SendStun(p, 1.2f);
                     StandNet.SendSlow(p, 1f);
                 }
-            }, () => EnemyWithin(7f));
+            }, EnemyWithin(7f));
             AddAbility("Guardian of the Arrow", 18f, dir =>
             {
                 Shout("THE ARROW");

@@ -78,7 +78,7 @@ namespace BizarreJoJoStands
                 // Runs only when the condition below finds an enemy in range, so target is set.
                 StandNet.SendMove(player, b);
                 StandNet.SendMove(target, a);
-            }, () => EnemyWithin(SwapRange));
+            }, EnemyWithin(SwapRange));
             AddAbility("Between dimensions", 18f, dir =>
             {
                 Shout("D4C");

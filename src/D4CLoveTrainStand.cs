@@ -56,7 +56,7 @@ namespace BizarreJoJoStands
 				// Caster and target swap places: each is sent to the other's captured position.
 				StandNet.SendMove(base.player, pos);
 				StandNet.SendMove(player, a);
-			}, () => EnemyWithin(15f));
+			}, EnemyWithin(15f));
 			AddAbility("Love Train", 24f, delegate
 			{
 				Shout("LOVE TRAIN");

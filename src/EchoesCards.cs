@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ModdingUtils.Extensions;
 using UnityEngine;
 
 namespace BizarreJoJoStands
@@ -81,7 +80,7 @@ namespace BizarreJoJoStands
 				{
 					Freeze(target, 2.5f);
 				}
-			}, () => EnemyWithin(6f));
+			}, EnemyWithin(6f));
 			AddAbility("BOING", 8f, delegate (Vector2 dir)
 			{
 				// NearestEnemy(10f) assumes the EnemyWithin(10f) gate has passed; a larger search
@@ -94,7 +93,7 @@ namespace BizarreJoJoStands
 				Hit(player, normalized, 12f);
 				// Push is 35 units along the away direction plus 10 upward, for 0.25 s.
 				StandNet.SendPush(player, normalized * 35f + Vector2.up * 10f, 0.25f);
-			}, () => EnemyWithin(10f));
+			}, EnemyWithin(10f));
 			AddAbility("Sound blast", 9f, delegate (Vector2 dir)
 			{
 				Lunge(dir);
@@ -200,7 +199,7 @@ namespace BizarreJoJoStands
 				Hit(player, Vector2.up, 8f);
 				StandNet.SendSlow(player, 0.7f);
 				StandNet.SendStun(player, 0.5f);
-			}, () => EnemyWithin(10f));
+			}, EnemyWithin(10f));
 			AddAbility("Tail dash", 5f, delegate (Vector2 dir)
 			{
 				Lunge(dir);
@@ -295,14 +294,14 @@ namespace BizarreJoJoStands
 				StandNet.SendShout((Vector2)player.transform.position + Vector2.up * 2f, "BOING!", new Color(1f, 0.6f, 0.7f), 8f);
 				Hit(player, normalized, 12f);
 				StandNet.SendPush(player, normalized * 35f + Vector2.up * 10f, 0.25f);
-			}, () => EnemyWithin(10f));
+			}, EnemyWithin(10f));
 			AddAbility("SIZZLE", 10f, delegate (Vector2 dir)
 			{
 				Player player = NearestEnemy(10f);
 				StandNet.SendShout((Vector2)player.transform.position + Vector2.up * 2f, "SIZZLE", new Color(1f, 0.55f, 0.2f), 8f);
 				// Burn damage grows with DamageStat from a base of 8, lasting 3 s.
 				Burn.Apply(base.player, player, 8f * DamageStat, 3f, false);
-			}, () => EnemyWithin(10f));
+			}, EnemyWithin(10f));
 			AddAbility("BOING trap", 8f, delegate (Vector2 dir)
 			{
 				Lunge(Vector2.down);

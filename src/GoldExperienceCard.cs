@@ -1,4 +1,3 @@
-using ModdingUtils.Extensions;
 using UnityEngine;
 
 namespace BizarreJoJoStands
@@ -89,7 +88,7 @@ namespace BizarreJoJoStands
 				StandNet.SendRing((Vector2)player.transform.position, new Color(0.4f, 0.8f, 0.3f, 0.9f), 2f, 0.6f, 0.5f, false);
 				Hit(player, Vector2.up, 10f);
 				StandNet.SendStun(player, 1.2f);
-			}, () => EnemyWithin(10f));
+			}, EnemyWithin(10f));
 			AddAbility("Frog shield", 18f, delegate (Vector2 dir)
 			{
 				Shout("FROGS!");

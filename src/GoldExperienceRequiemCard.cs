@@ -1,4 +1,3 @@
-using ModdingUtils.Extensions;
 using UnityEngine;
 
 namespace BizarreJoJoStands

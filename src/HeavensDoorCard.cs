@@ -1,5 +1,4 @@
 using System;
-using ModdingUtils.Extensions;
 using UnityEngine;
 
 namespace BizarreJoJoStands
@@ -91,13 +90,13 @@ namespace BizarreJoJoStands
 				// WriteRange also serves as the upward push, so changing the range changes the
 				// lift too.
 				StandNet.SendPush(player, normalized * 45f + Vector2.up * WriteRange, 0.35f);
-			}, () => EnemyWithin(WriteRange));
+			}, EnemyWithin(WriteRange));
 			AddAbility("Cannot move", 16f, delegate (Vector2 dir)
 			{
 				Player player = NearestEnemy(WriteRange);
 				Shout("\"CANNOT MOVE\"", (Vector2)player.transform.position + Vector2.up * 2f);
 				StandNet.SendStun(player, 1.6f);
-			}, () => EnemyWithin(WriteRange));
+			}, EnemyWithin(WriteRange));
 			AddAbility("Page storm", 8f, delegate (Vector2 dir)
 			{
 				Lunge(dir);

@@ -1,4 +1,3 @@
-using ModdingUtils.Extensions;
 using UnityEngine;
 
 namespace BizarreJoJoStands
@@ -92,7 +91,7 @@ namespace BizarreJoJoStands
 				// strength reuses LashRange (10).
 				Hit(player, -normalized, LashRange);
 				StandNet.SendPush(player, -normalized * 30f + Vector2.up * 6f, 0.25f);
-			}, () => EnemyWithin(LashRange));
+			}, EnemyWithin(LashRange));
 			// LashRange is passed as this ability's cooldown, so changing the lash range changes
 			// this cooldown.
 			AddAbility("Sunlight Yellow Overdrive", LashRange, delegate (Vector2 dir)

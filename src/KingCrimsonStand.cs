@@ -34,7 +34,7 @@ namespace BizarreJoJoStands
                 {
                     // Marked instant, and takes no condition, so it can be used at any time.
                     StandNet.SendTimeErase(player, EraseTime);
-                }, null, instant: true);
+                }, null, inStoppedTime: true);
 
             AddAbility("Epitaph", 16f,
                 dir =>

@@ -29,7 +29,7 @@ namespace BizarreJoJoStands
         {
             Vector2 start = Pos;
             // The dash is cancelled entirely when no clear destination exists.
-            Vector2? dest = StandPhysics.FurthestClear(player, dir, DashDistance, standOnly: false);
+            Vector2? dest = StandPhysics.FurthestClear(player, dir, DashDistance, throughWalls: false);
             if (!dest.HasValue)
             {
                 return;

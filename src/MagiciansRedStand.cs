@@ -34,7 +34,7 @@ namespace BizarreJoJoStands
                     // Target is non-null only because of the EnemyWithin(10f) gate; both ranges
                     // must match.
                     Player target = NearestEnemy(10f);
-                    StandNet.SendRing(target.transform.position, new Color(1f, 0.4f, 0.1f, 0.9f), 2.5f, 0.8f, 0.5f);
+                    StandNet.SendRing(target.transform.position, new Color(1f, 0.4f, 0.1f, 0.9f), 2.5f, 0.8f, 0.5f, false);
                     Shout("RED BIND!", (Vector2)target.transform.position + Vector2.up * 2f);
                     StandNet.SendStun(target, 1.4f);
                     // Burn damage scales with DamageStat, so the card's damage bonus raises it

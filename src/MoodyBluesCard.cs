@@ -1,5 +1,4 @@
 using System.Collections;
-using ModdingUtils.GameModes;
 using UnityEngine;
 
 namespace BizarreJoJoStands

@@ -1,5 +1,3 @@
-using ModdingUtils.GameModes;
-using Sonigon;
 using UnityEngine;
 
 namespace BizarreJoJoStands

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ModdingUtils.GameModes;
 using UnityEngine;
 
 namespace BizarreJoJoStands

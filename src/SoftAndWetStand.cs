@@ -47,7 +47,7 @@ namespace BizarreJoJoStands
                 // Silence lasts 2.5 seconds; the slow value 0.8 or 0.7 is passed as given, with no
                 // duration here.
                 StandNet.SendSilence(target, 2.5f); StandNet.SendSlow(target, 0.7f);
-            }, target: EnemyWithin(PlunderRange));
+            }, canUse: EnemyWithin(PlunderRange));
 
             AddAbility("Go Beyond", 14f, delegate(Vector2 dir)
             {

@@ -51,7 +51,7 @@ namespace BizarreJoJoStands
                 Shout("SOFT!", target.transform.position + Vector3.up * 2f);
                 StandNet.SendSlow(target, 0.8f);
                 StandNet.SendPush(target, away * 12f + Vector2.up * 38f, .3f);
-            }, target: EnemyWithin(SoftenRange));
+            }, canUse: EnemyWithin(SoftenRange));
 
             // Resist(0.4f, 3f) lets 40% of damage through for 3 seconds, shown on the card as
             // -60%.

@@ -9,9 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnboundLib;
 using UnboundLib.GameModes;
-using UnboundLib.Utils;
 using UnboundLib.Cards;
-using ModdingUtils.Extensions;
 
 namespace BizarreJoJoStands
 {
@@ -485,7 +483,7 @@ namespace BizarreJoJoStands
         protected static float Deg(Vector2 d) => Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg;
 
         /// <summary>Fire projectiles from in front of the player, replicated to every client.</summary>
-        protected void Volley(ProjectileKind kind, Vector2 dir, float spread, int count)
+        protected void Volley(ProjectileKind kind, Vector2 dir, float spread = 0f, int count = 1)
         {
             StandNet.SendVolley(player, kind, Pos + dir * 0.8f * SizeScale, Deg(dir), spread, count);
         }

@@ -1,4 +1,3 @@
-using ModdingUtils.Extensions;
 using System;
 using UnboundLib;
 using UnboundLib.Cards;

@@ -41,7 +41,7 @@ namespace BizarreJoJoStands
                 StandNet.SendRing(target.transform.position, new Color(0.6f, 0.85f, 1f, 0.9f), 1.8f, 0.8f, 0.5f, false);
                 StandNet.SendStun(target, 1.2f);
                 StandNet.SendSlow(target, 0.8f);
-            }, target: EnemyWithin(9f));
+            }, canUse: EnemyWithin(9f));
 
             AddAbility("Unravel", 16f, delegate
             {

@@ -71,7 +71,7 @@ namespace BizarreJoJoStands
                 Shout("THE EMPEROR!");
                 // The volley is fired from the ambush spot back toward the target.
                 StandNet.SendVolley(player, ProjectileKind.Tracer, spot, Deg(at - spot), AmbushRange, 3);
-            }, target: EnemyWithin(AmbushRange));
+            }, canUse: EnemyWithin(AmbushRange));
         }
 
         /// <summary>

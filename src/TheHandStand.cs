@@ -50,7 +50,7 @@ namespace BizarreJoJoStands
                 Shout("ZA HANDO!", target.transform.position + Vector3.up * 2f);
                 // SendMove places the target directly at the spot instead of pushing it.
                 StandNet.SendMove(target, spot);
-            }, target: EnemyWithin(12f));
+            }, canUse: EnemyWithin(12f));
 
             AddAbility("Erase dash", 6f, delegate (Vector2 dir)
             {

@@ -79,8 +79,8 @@ namespace BizarreJoJoStands
         {
             // The stun is sent only when last is true, so each target is stunned once at the end
             // rather than on every hit.
-            Barrage(dir, reach: 7f, damage: 35f, hitReach: BarrageReach, launch: 65f,
-                onFinish: (t, last) => { if (last) StandNet.SendStun(t, 0.5f); });
+            Barrage(dir, 7f, 35f, BarrageReach, 65f,
+                (t, last) => { if (last) StandNet.SendStun(t, 0.5f); });
         }
 
         protected override void WhileBarraging(Vector2 dir)
@@ -110,7 +110,7 @@ namespace BizarreJoJoStands
                 mt.velocity = dir * (Mathf.Max(vel.magnitude, 20f) * 1.1f);
                 // Lets the reflected projectile hit the player who fired it.
                 hit.RemoveOwnPlayerFromPlayersHit();
-                RingFx.Spawn(hit.transform.position, new Color(1f, 0.95f, 0.7f, 0.9f), 0.1f, 0.7f);
+                RingFx.Spawn(hit.transform.position, new Color(1f, 0.95f, 0.7f, 0.9f), 0.1f, 0.7f, 0.25f);
                 Sfx.Play("punch", 0.5f, 1.6f);
             }
         }

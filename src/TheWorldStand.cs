@@ -36,7 +36,7 @@ namespace BizarreJoJoStands
 
         protected override void OnBlockMove(Vector2 dir)
         {
-            Barrage(dir, reach: 6f, damage: 25f, hitReach: 3.2f, launch: 60f);
+            Barrage(dir, 6f, 25f, 3.2f, 60f);
         }
 
         protected override void DefineAbilities()
@@ -49,7 +49,7 @@ namespace BizarreJoJoStands
             {
                 // Null when there is no clear point within 8 units. The step is then skipped with
                 // no shout and no teleport.
-                var p = StandPhysics.FurthestClear(player, dir, 8f);
+                var p = StandPhysics.FurthestClear(player, dir, 8f, false);
                 if (!p.HasValue) return;
                 Shout("WRYYY"); Teleport(p.Value);
             });
@@ -58,8 +58,8 @@ namespace BizarreJoJoStands
                 // Uses the same 14-unit range as the EnemyWithin gate, so the body only runs after
                 // an enemy was found in that radius.
                 var enemy = NearestEnemy(14f);
-                StandNet.SendDrop(player, enemy.transform.position, reactionDelay: 2.6f,
-                    margin: 0.8f, damage: 50f, platformScale: 1f);
+                StandNet.SendDrop(player, enemy.transform.position, 2.6f,
+                    0.8f, 50f, 1f);
             }, EnemyWithin(14f));
             AddAbility("Za Warudo", 28f, dir =>
             {

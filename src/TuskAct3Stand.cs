@@ -78,7 +78,7 @@ namespace BizarreJoJoStands
             AddAbility("Wormhole", 8f, dir =>
             {
                 // Forgiving lookup over 9 units. When no point is found, the ability does nothing.
-                var point = StandPhysics.FurthestClear(player, dir, 9f, forgiving: true);
+                var point = StandPhysics.FurthestClear(player, dir, 9f, throughWalls: true);
                 if (!point.HasValue) return;
                 Shout("ACT 3!");
                 Teleport(point.Value);

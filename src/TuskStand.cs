@@ -78,7 +78,7 @@ namespace BizarreJoJoStands
             {
                 // The forgiving lookup is shared with Act 3. When it finds no point, nothing
                 // happens and no shout plays.
-                var point = StandPhysics.FurthestClear(player, dir, 9f, forgiving: true);
+                var point = StandPhysics.FurthestClear(player, dir, 9f, throughWalls: true);
                 if (!point.HasValue) return;
                 Shout("ACT 3!");
                 Teleport(point.Value);

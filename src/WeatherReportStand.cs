@@ -63,7 +63,7 @@ namespace BizarreJoJoStands
         protected override void OnBlockMove(Vector2 dir)
         {
             // Same reach and launch as The World's barrage, with 22 damage instead of 25.
-            Barrage(dir, reach: 6f, damage: 22f, hitReach: 3.2f, launch: 60f);
+            Barrage(dir, 6f, 22f, 3.2f, 60f);
         }
 
         private const float BoltRange = 18f;

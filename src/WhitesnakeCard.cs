@@ -1,4 +1,3 @@
-using ModdingUtils.GameModes;
 using UnityEngine;
 
 namespace BizarreJoJoStands
