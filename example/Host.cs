@@ -28,7 +28,7 @@ namespace Example
         private static Host started;
         private readonly StringWriter log = new StringWriter();
         private readonly List<string> texts = new List<string>();
-        private readonly HashSet<TMP_Text> seenTexts = new HashSet<TMP_Text>();
+        private readonly Dictionary<TMP_Text, int> seenTexts = new Dictionary<TMP_Text, int>();
         private readonly Dictionary<Player, float> fireUntil = new Dictionary<Player, float>();
         private int shownLog, shownSounds, shownSent;
 
@@ -152,7 +152,7 @@ namespace Example
                         if (device == null) throw new ArgumentException("player " + p.playerID + " has a keyboard, not a gamepad");
                         ((InputControl)field.GetValue(device)).Press(seconds);
                     }
-                    else if (Enum.TryParse(button, true, out KeyCode key) && key != KeyCode.None)
+                    else if (Enum.TryParse(button.Length == 1 && char.IsDigit(button[0]) ? "Alpha" + button : button, true, out KeyCode key) && key != KeyCode.None)
                     {
                         if (device != null) throw new ArgumentException("player " + p.playerID + " has a gamepad: use DPadDown, DPadLeft, DPadRight, DPadUp or RightStickButton");
                         Input.PressKey(key);
@@ -182,8 +182,13 @@ namespace Example
         {
             foreach (var p in Players) p.data.input.shootIsPressed = fireUntil.TryGetValue(p, out float until) && Time.time < until;
             EngineLoop.Step();
+            // Each text in the world is kept as it last read, also once it has gone.
             foreach (var t in UnityEngine.Object.FindObjectsOfType<TextMeshPro>())
-                if (!string.IsNullOrEmpty(t.text) && seenTexts.Add(t)) texts.Add(Plain(t.text));
+            {
+                if (string.IsNullOrEmpty(t.text)) continue;
+                if (seenTexts.TryGetValue(t, out int at)) texts[at] = Plain(t.text);
+                else { seenTexts[t] = texts.Count; texts.Add(Plain(t.text)); }
+            }
         }
 
         private static string Plain(string rich) => Regex.Replace(rich, "<[^>]*>", "");
@@ -222,8 +227,11 @@ namespace Example
             if (projectiles.Count > 0)
                 o.AppendLine("stand projectiles: " + string.Join(", ", projectiles.Select(b => b.name.Replace("StandProjectile_", "") + $" at {(Vector2)b.transform.position}")));
             if (TimeStop.IsActive) o.AppendLine("time is stopped");
+            var grading = UnityEngine.Object.FindObjectOfType<PostProcessVolume>();
+            if (grading != null) o.AppendLine($"screen colours shifted (weight {grading.weight:0.##})");
             if (texts.Count > 0) o.AppendLine("texts: " + string.Join(" | ", texts));
             texts.Clear();
+            seenTexts.Clear();
             var hud = UnityEngine.Object.FindObjectsOfType<TextMeshProUGUI>().Select(t => Plain(t.text)).Where(t => t.Length > 0).ToList();
             if (hud.Count > 0) o.AppendLine("hud: " + string.Join(" | ", hud));
             var sounds = AudioSource.Played.Skip(shownSounds).GroupBy(s => s.clip.name.Replace("jojo_", ""))

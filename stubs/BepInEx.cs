@@ -89,7 +89,7 @@ namespace BepInEx.Configuration
 
         internal override string Text => Format(value);
         internal override string DefaultText => Format(DefaultValue);
-        private static string Format(T v) => Convert.ToString(v, CultureInfo.InvariantCulture);
+        private static string Format(T v) => v is bool b ? (b ? "true" : "false") : Convert.ToString(v, CultureInfo.InvariantCulture);
 
         internal override bool Parse(string text)
         {

@@ -1,6 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using BizarreJoJoStands;
 using Example;
+using Photon.Pun;
+using UnboundLib.GameModes;
+using UnityEngine;
 using Xunit;
 
 // The engine stand-in, like the engine, is one world per process: the tests take turns.
@@ -8,11 +14,42 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Each test plays a new game on the one plugin that the host started.</summary>
+    /// <summary>Each test plays a new game, with the default settings, on the one plugin that the
+    /// host started.</summary>
     public abstract class GameTest
     {
         protected static readonly Host Host = Host.Start(Path.Combine(Path.GetTempPath(), "jojo-tests-" + Guid.NewGuid().ToString("N")));
+        private static readonly string Defaults = File.ReadAllText(Host.ConfigFile);
 
-        protected GameTest() => Host.NewGame();
+        protected GameTest()
+        {
+            File.WriteAllText(Host.ConfigFile, Defaults);
+            PhotonNetwork.OfflineMode = true;
+            PhotonNetwork.InRoom = false;
+            PhotonNetwork.IsMasterClient = true;
+            Host.NewGame();
+        }
+
+        /// <summary>Edits the settings file as a person would, then starts a new game, which reads it.</summary>
+        protected static void Setting(string key, string value)
+        {
+            var text = File.ReadAllText(Host.ConfigFile);
+            var edited = Regex.Replace(text, "(?m)^" + Regex.Escape(key) + " = .*$", key + " = " + value);
+            Assert.NotEqual(text, edited);
+            File.WriteAllText(Host.ConfigFile, edited);
+            Host.Hook(GameModeHooks.HookGameStart);
+        }
+
+        protected static T StandOf<T>(Player p) where T : Stand => p.GetComponent<T>();
+        protected static bool Holds(Player p, string title) => p.data.currentCards.Any(c => c.cardName == title);
+
+        /// <summary>A player with a Stand given directly, and its first frames run.</summary>
+        protected static Player WithStand(string title, float x = 0f, int team = 0, bool pad = false)
+        {
+            var p = Host.AddPlayer(team, x, 0f, pad);
+            Host.Give(p, Example.Host.Card(title));
+            Host.Wait(0.1f);
+            return p;
+        }
     }
 }
