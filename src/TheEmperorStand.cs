@@ -13,7 +13,7 @@ namespace BizarreJoJoStands
         private const float HomingRange = 12f;
         private const float AmbushRange = 20f;
 
-        private const int FxCurve = 2;
+        private const int FxCurve = 3;
 
         private static readonly StandLook look = new StandLook
         {
