@@ -8,17 +8,6 @@ namespace Tests
 {
     public class FireStringGunBladeStandTests : GameTest
     {
-        /// <summary>An enemy that lives through a whole test.</summary>
-        private static Player Enemy(float x, float y = 0f)
-        {
-            var e = Host.AddPlayer(1, x, y);
-            e.data.maxHealth = e.data.health = 1000f;
-            return e;
-        }
-
-        private static int Flying(string kind) => Object.FindObjectsOfType<StandProjectile>().Count(s => s.name == "StandProjectile_" + kind);
-        private static void Put(Player p, float x, float y = 0f) => p.transform.position = new Vector3(x, y, 0f);
-
         [Fact]
         public void MagiciansRedThrowsBurningFireballsBindsAndBreathesFlame()
         {

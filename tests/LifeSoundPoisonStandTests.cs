@@ -8,8 +8,6 @@ namespace Tests
 {
     public class LifeSoundPoisonStandTests : GameTest
     {
-        private static void Put(Player p, float x, float y = 0f) => p.transform.position = new Vector3(x, y, 0f);
-
         [Fact]
         public void GoldExperienceBarragesRootsHealsAndShields()
         {

@@ -40,7 +40,17 @@ namespace Tests
             Host.Hook(GameModeHooks.HookGameStart);
         }
 
-        protected static T StandOf<T>(Player p) where T : Stand => p.GetComponent<T>();
+        /// <summary>An enemy that lives through a whole test.</summary>
+        protected static Player Enemy(float x, float y = 0f)
+        {
+            var e = Host.AddPlayer(1, x, y);
+            e.data.maxHealth = e.data.health = 1000f;
+            return e;
+        }
+
+        protected static void Put(Player p, float x, float y = 0f) => p.transform.position = new Vector3(x, y, 0f);
+        protected static int Flying(string kind) => UnityEngine.Object.FindObjectsOfType<StandProjectile>().Count(s => s.name == "StandProjectile_" + kind);
+
         protected static bool Holds(Player p, string title) => p.data.currentCards.Any(c => c.cardName == title);
 
         /// <summary>A player with a Stand given directly, and its first frames run.</summary>

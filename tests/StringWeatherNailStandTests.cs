@@ -8,14 +8,6 @@ namespace Tests
 {
     public class StringWeatherNailStandTests : GameTest
     {
-        private static Player Enemy(float x, float y = 0f)
-        {
-            var e = Host.AddPlayer(1, x, y);
-            e.data.maxHealth = e.data.health = 1000f;
-            return e;
-        }
-
-        private static int Flying(string kind) => Object.FindObjectsOfType<StandProjectile>().Count(b => b.name == "StandProjectile_" + kind);
         private static void Wall(float x, float height) =>
             new GameObject("Wall") { transform = { position = new Vector3(x, 0f, 0f) } }.AddComponent<BoxCollider2D>().size = new Vector2(1f, height);
 
