@@ -75,17 +75,12 @@ namespace BepInEx.Configuration
 
     public sealed class ConfigEntry<T> : ConfigEntryBase
     {
-        private readonly ConfigFile file;
         private T value;
         public T DefaultValue { get; }
 
-        internal ConfigEntry(ConfigFile file, T defaultValue) { this.file = file; DefaultValue = value = defaultValue; }
+        internal ConfigEntry(T defaultValue) { DefaultValue = value = defaultValue; }
 
-        public T Value
-        {
-            get => value;
-            set { this.value = value; file.Save(); }
-        }
+        public T Value => value;
 
         internal override string Text => Format(value);
         internal override string DefaultText => Format(DefaultValue);
@@ -124,7 +119,7 @@ namespace BepInEx.Configuration
         /// <summary>The file's value, or the default, which is then written to the file.</summary>
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
-            var entry = new ConfigEntry<T>(this, defaultValue) { Section = section, Key = key, Description = description };
+            var entry = new ConfigEntry<T>(defaultValue) { Section = section, Key = key, Description = description };
             entries.Add(entry);
             if (!values.TryGetValue(section + "\n" + key, out var text) || !entry.Parse(text)) Save();
             return entry;
@@ -154,7 +149,7 @@ namespace BepInEx.Configuration
         }
 
         /// <summary>Writes every bound entry, and keeps the file's lines for entries not bound yet.</summary>
-        public void Save()
+        private void Save()
         {
             var text = new StringBuilder();
             var sections = new List<string>();

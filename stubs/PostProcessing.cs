@@ -34,7 +34,6 @@ namespace UnityEngine.Rendering.PostProcessing
     {
         public float weight = 1f;
         public float priority;
-        public bool isGlobal;
         public readonly List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
     }
 
@@ -47,7 +46,6 @@ namespace UnityEngine.Rendering.PostProcessing
             var go = new GameObject("Quick Volume") { layer = layer };
             var volume = go.AddComponent<PostProcessVolume>();
             volume.priority = priority;
-            volume.isGlobal = true;
             volume.settings.AddRange(settings);
             return volume;
         }

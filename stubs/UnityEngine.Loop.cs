@@ -228,7 +228,6 @@ namespace UnityEngine
 
         public static void Log(object message) => Output.WriteLine(message);
         public static void LogWarning(object message) => Output.WriteLine("Warning: " + message);
-        public static void LogError(object message) => Output.WriteLine("Error: " + message);
         public static void LogException(Exception e) => Output.WriteLine("Exception: " + e);
     }
 }

@@ -218,9 +218,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random rng = new System.Random();
-
-        public static void InitState(int seed) => rng = new System.Random(seed);
+        private static readonly System.Random rng = new System.Random();
 
         /// <summary>0 to 1, both ends included.</summary>
         public static float value => (float)(rng.Next(0, int.MaxValue) / (double)(int.MaxValue - 1));
