@@ -18,8 +18,14 @@ namespace Tests
     /// host started.</summary>
     public abstract class GameTest
     {
-        protected static readonly Host Host = Host.Start(Path.Combine(Path.GetTempPath(), "jojo-tests-" + Guid.NewGuid().ToString("N")));
+        protected static readonly Host Host = Host.Start(FreshFolder(Path.Combine(AppContext.BaseDirectory, "test-config")));
         private static readonly string Defaults = File.ReadAllText(Host.ConfigFile);
+
+        private static string FreshFolder(string path)
+        {
+            if (Directory.Exists(path)) Directory.Delete(path, true);
+            return path;
+        }
 
         protected GameTest()
         {
