@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop, clock, keyboard and console. EngineLoop is the one static
-// driver: the start and the tests call Step/Run to play frames of 1/60 s.
+// driver: the start and the tests call Step to play a frame of 1/60 s.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,13 +44,6 @@ namespace UnityEngine
             StepCoroutines();
             Send("LateUpdate", time);
             FlushDestroys();
-        }
-
-        /// <summary>Runs the frames of that many seconds of game time.</summary>
-        public static void Run(float seconds)
-        {
-            int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameSeconds));
-            for (int i = 0; i < frames; i++) Step();
         }
 
         /// <summary>Like a scene load: every object not kept by DontDestroyOnLoad goes.</summary>
@@ -195,7 +188,6 @@ namespace UnityEngine
         public static float time => (float)clock;
         public static float unscaledTime => (float)EngineLoop.time;
         public static float deltaTime { get; internal set; } = EngineLoop.FrameSeconds;
-        public static float fixedDeltaTime => 0.02f;
         public static int frameCount { get; internal set; }
     }
 
