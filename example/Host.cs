@@ -226,6 +226,8 @@ namespace Example
                     + (b.GetComponent<MoveTransform>().enabled ? "" : " held"))));
             if (projectiles.Count > 0)
                 o.AppendLine("stand projectiles: " + string.Join(", ", projectiles.Select(b => b.name.Replace("StandProjectile_", "") + $" at {(Vector2)b.transform.position}")));
+            int menacing = UnityEngine.Object.FindObjectsOfType<MenacingFx>().Length;
+            if (menacing > 0) o.AppendLine("menacing letterings: " + menacing);
             if (TimeStop.IsActive) o.AppendLine("time is stopped");
             var grading = UnityEngine.Object.FindObjectOfType<PostProcessVolume>();
             if (grading != null) o.AppendLine($"screen colours shifted (weight {grading.weight:0.##})");

@@ -48,7 +48,7 @@ namespace BizarreJoJoStands
 
         protected override void OnBlockMove(Vector2 dir)
         {
-            // heal: 4 makes barrage hits heal teammates, as the card text says.
+            // healAllies: 4 makes barrage hits heal teammates by 4, as the card text says.
             Barrage(dir, 7f, 22f, 3.2f, 60f, healAllies: 4f);
         }
 

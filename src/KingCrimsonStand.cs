@@ -32,7 +32,7 @@ namespace BizarreJoJoStands
             AddAbility("Erase time", 20f,
                 dir =>
                 {
-                    // Marked instant, and takes no condition, so it can be used at any time.
+                    // Allowed in stopped time, and takes no condition, so it can be used at any time.
                     StandNet.SendTimeErase(player, EraseTime);
                 }, null, inStoppedTime: true);
 

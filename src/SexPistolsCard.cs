@@ -42,7 +42,7 @@ namespace BizarreJoJoStands
         /// <summary>
         /// Effect ids passed through SendFx and told apart in OnFx; they must not collide.
         /// </summary>
-        const int FxKick = 2;
+        const int FxKick = 4;
         const int FxFrenzy = 3;
 
         static readonly StandLook look = new StandLook
@@ -97,6 +97,7 @@ namespace BizarreJoJoStands
                 PopText.Spawn("NUMBER 5! NUMBER 6! GO!", at + Vector2.up * 2.5f, new Color(1f, 0.9f, 0.4f), 6f, 1.2f, Vector3.up * 0.5f);
                 return;
             }
+            if (fx != FxKick) return;
             // Pass!: every bullet still in the air turns to its nearest enemy.
             int turned = 0;
             foreach (MoveTransform m in OwnBullets())

@@ -102,9 +102,13 @@ namespace Tests
             Host.Wait(0.5f);
             Assert.Equal(100f - 55f, enemy.data.health, 1);
 
+            // Stray shots fires bearings and leaves a bullet fired away from the enemies alone.
+            Host.Aim(p, 0f, -1f);
+            Host.Press(p, "fire");
             Host.Aim(p, 6f, 4f);
             Host.Press(p, "E");
             Assert.Equal(6, Object.FindObjectsOfType<StandProjectile>().Length);
+            Assert.True(Object.FindObjectsOfType<MoveTransform>().Single(m => m.GetComponent<ProjectileHit>()?.ownPlayer == p).velocity.y < 0f);
             Host.Wait(0.3f);
             Assert.True(enemy.data.health < 45f - 12f);
 

@@ -37,6 +37,17 @@ namespace Tests
         }
 
         [Fact]
+        public void MenacingLetteringBurstsBesideANewStandUnlessTurnedOff()
+        {
+            WithStand("Star Platinum");
+            Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<MenacingFx>().Length);
+            Setting("Menacing", "false");
+            Host.Wait(2f);
+            WithStand("The World");
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<MenacingFx>());
+        }
+
+        [Fact]
         public void AStandTurnedOffIsNeverAwakenedNorEvolvedInto()
         {
             foreach (var e in StandRegistry.All.Where(e => e.Title != "Whitesnake")) Setting(e.Title.Replace("'", ""), "false");
