@@ -108,6 +108,14 @@ namespace Example
             return player;
         }
 
+        /// <summary>A solid piece of level, centred at X Y.</summary>
+        public void Wall(float x, float y, float width, float height) =>
+            new GameObject("Wall") { transform = { position = new Vector3(x, y, 0f) } }.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
+
+        /// <summary>A loose level box that shots and fists shove.</summary>
+        public void Box(float x, float y) =>
+            new GameObject("Box") { transform = { position = new Vector3(x, y, 0f) } }.AddComponent<NetworkPhysicsObject>().gameObject.AddComponent<BoxCollider2D>();
+
         public Player Get(int id) =>
             id >= 0 && id < Players.Count ? Players[id] : throw new ArgumentException("no player " + id);
 
@@ -224,6 +232,8 @@ namespace Example
             if (bullets.Length > 0)
                 o.AppendLine("bullets: " + string.Join(", ", bullets.Select(b => $"player {b.ownPlayer.playerID}'s at {(Vector2)b.transform.position}"
                     + (b.GetComponent<MoveTransform>().enabled ? "" : " held"))));
+            var boxes = UnityEngine.Object.FindObjectsOfType<NetworkPhysicsObject>();
+            if (boxes.Length > 0) o.AppendLine("boxes: " + string.Join(", ", boxes.Select(b => $"at {(Vector2)b.transform.position}")));
             if (projectiles.Count > 0)
                 o.AppendLine("stand projectiles: " + string.Join(", ", projectiles.Select(b => b.name.Replace("StandProjectile_", "") + $" at {(Vector2)b.transform.position}")));
             int menacing = UnityEngine.Object.FindObjectsOfType<MenacingFx>().Length;

@@ -9,7 +9,7 @@ namespace Example
     /// <summary>Reads commands from standard input, one a line, and runs them against the host.</summary>
     public static class Program
     {
-        private const string Help = "commands: player TEAM X Y [pad] | offers P | pick P TITLE | give P TITLE | press P BUTTON [SECONDS] | aim P X Y | at P X Y | wait SECONDS | hook GameStart|PointEnd|GameEnd | handshake | show";
+        private const string Help = "commands: player TEAM X Y [pad] | offers P | pick P TITLE | give P TITLE | press P BUTTON [SECONDS] | aim P X Y | at P X Y | wait SECONDS | hook GameStart|PointEnd|GameEnd | wall X Y WIDTH HEIGHT | box X Y | handshake | show";
 
         public static void Main()
         {
@@ -70,6 +70,12 @@ namespace Example
                         .FirstOrDefault(h => string.Equals(h, words[1], StringComparison.OrdinalIgnoreCase))
                         ?? throw new ArgumentException("no hook called " + words[1] + " (GameStart, PointEnd or GameEnd)");
                     host.Hook(hook);
+                    return "";
+                case "wall":
+                    host.Wall(F(1), F(2), F(3), F(4));
+                    return "";
+                case "box":
+                    host.Box(F(1), F(2));
                     return "";
                 case "handshake":
                     host.Handshake();

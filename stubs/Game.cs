@@ -133,12 +133,21 @@ public class CharacterStatModifiers : MonoBehaviour
 /// <summary>The player's own motion: velocity moves it every fixed step and fades with drag.</summary>
 public class PlayerVelocity : MonoBehaviour
 {
-    private const float Drag = 8f;
+    private const float Drag = 8f, BodyRadius = 0.5f;
     private Vector2 velocity;
 
     private void FixedUpdate()
     {
-        transform.position += (Vector3)(velocity * Time.deltaTime);
+        Vector2 from = transform.position, step = velocity * Time.deltaTime;
+        // The level stops a player: the move ends where the body meets a wall or a box.
+        foreach (var hit in Physics2D.LinecastAll(from, from + step + step.normalized * BodyRadius))
+            if (!hit.collider.isTrigger && hit.collider.GetComponentInParent<Player>() == null)
+            {
+                step = step.normalized * Mathf.Max(0f, hit.distance - BodyRadius);
+                velocity = Vector2.zero;
+                break;
+            }
+        transform.position += (Vector3)step;
         velocity *= Mathf.Exp(-Drag * Time.deltaTime);
     }
 }

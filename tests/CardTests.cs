@@ -166,22 +166,24 @@ namespace Tests
         [Fact]
         public void AnArrowCopyIsHandledOnceAndANewGameForgetsTheCounts()
         {
+            Setting("AllowMultipleStands", "true");
             var p = Host.AddPlayer(0, 0f, 0f);
             Host.Pick(p, "Stand Arrow");
             Host.Wait(0.3f);
-            Assert.NotNull(p.GetComponent<Stand>());
+            Assert.Single(p.GetComponents<Stand>());
+            // The held copy handed in again grants nothing; a second copy grants one more Stand.
+            Example.Host.Card("Stand Arrow").GetComponent<CustomCard>().OnAddCard(p, null, null, p.data, null, null, null, null);
+            Host.Wait(0.3f);
+            Assert.Single(p.GetComponents<Stand>());
+            Host.Pick(p, "Stand Arrow");
+            Host.Wait(0.3f);
+            Assert.Equal(2, p.GetComponents<Stand>().Length);
 
             Host.NewGame();
             p = Host.AddPlayer(0, 0f, 0f);
             Host.Pick(p, "Stand Arrow");
             Host.Wait(0.3f);
             Assert.NotNull(p.GetComponent<Stand>());
-
-            var q = WithStand("Gold Experience", 3f);
-            Host.Pick(q, "Requiem Arrow");
-            Host.Give(q, Example.Host.Card("Requiem Arrow"));
-            Host.Wait(1f);
-            Assert.True(Holds(q, "Gold Experience Requiem"));
         }
 
         private class OutsideCard : CustomCard

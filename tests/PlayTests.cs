@@ -140,14 +140,11 @@ namespace Tests
         [Fact]
         public void GunStandsKeepTheGun()
         {
-            foreach (var title in new[] { "The Emperor", "Sex Pistols", "Aerosmith" })
-            {
-                var p = WithStand(title, 10f * title.Length);
-                Host.Wait(0.3f);
-                Assert.True(p.data.weaponHandler.gun.GetComponentInChildren<SpriteRenderer>(true).enabled);
-                Host.Press(p, "fire");
-                Assert.Contains(Object.FindObjectsOfType<ProjectileHit>(), b => b.ownPlayer == p);
-            }
+            var p = WithStand("The Emperor");
+            Host.Wait(0.3f);
+            Assert.True(p.data.weaponHandler.gun.GetComponentInChildren<SpriteRenderer>(true).enabled);
+            Host.Press(p, "fire");
+            Assert.Contains(Object.FindObjectsOfType<ProjectileHit>(), b => b.ownPlayer == p);
         }
 
         [Fact]

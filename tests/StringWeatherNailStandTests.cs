@@ -8,9 +8,6 @@ namespace Tests
 {
     public class StringWeatherNailStandTests : GameTest
     {
-        private static void Wall(float x, float height) =>
-            new GameObject("Wall") { transform = { position = new Vector3(x, 0f, 0f) } }.AddComponent<BoxCollider2D>().size = new Vector2(1f, height);
-
         [Fact]
         public void StoneFreeBarragesReelsInAnEnemyOrItselfToAWallNetsAndUnravels()
         {
@@ -31,7 +28,7 @@ namespace Tests
             Assert.NotNull(p.GetComponent<DamageResist>());
 
             enemy.transform.position = new Vector3(0f, 30f, 0f);
-            Wall(9f, 6f);
+            Host.Wall(9f, 0f, 1f, 6f);
             Host.Wait(6f);
             Host.Press(p, "Q");
             Host.Wait(0.4f);
@@ -81,7 +78,7 @@ namespace Tests
             Assert.True(enemy.data.stats.slow > 0.6f);
 
             enemy.transform.position = new Vector3(8f, 0f, 0f);
-            Wall(4f, 6f);
+            Host.Wall(4f, 0f, 1f, 6f);
             float before = enemy.data.health;
             Host.Press(p, "R");
             Host.Wait(0.4f);
@@ -163,7 +160,7 @@ namespace Tests
             Assert.True(enemy.data.health < before);
 
             enemy.transform.position = new Vector3(0f, 30f, 0f);
-            Wall(4f, 6f);
+            Host.Wall(4f, 0f, 1f, 6f);
             Host.Press(p, "E");
             Assert.Equal(9f, p.transform.position.x, 1);
 
@@ -179,7 +176,7 @@ namespace Tests
         {
             var enemy = Enemy(10f, 4f);
             var p = WithStand("Tusk Act 4");
-            Wall(5f, 20f);
+            Host.Wall(5f, 0f, 1f, 20f);
             Host.Press(p, "Q");
             Assert.Equal(1, Flying("SpinNail"));
             Host.Wait(2f);

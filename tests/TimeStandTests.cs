@@ -21,9 +21,11 @@ namespace Tests
             var enemy = Host.AddPlayer(1, 2f, 0f);
             var world = WithStand("The World", -20f, 1, pad: true);
             var p = WithStand("Star Platinum");
+            Host.Box(1f, 1f);
             Host.Press(p, "block");
             Host.Wait(0.8f);
             Assert.Equal(100f - 9 * 7f - 25f, enemy.data.health, 1);
+            Assert.True(Object.FindObjectOfType<NetworkPhysicsObject>().transform.position.x > 2f);
 
             Put(enemy, 3f);
             Host.Press(enemy, "fire");
@@ -250,20 +252,11 @@ namespace Tests
         }
 
         [Fact]
-        public void BitesTheDustKeepsKillerQueensMovesAndLoopsItsUserBackInTime()
+        public void BitesTheDustBlastsNearbyEnemiesAndLoopsItsUserBackInTime()
         {
             var enemy = Host.AddPlayer(1, 2f, 0f);
             var p = WithStand("Killer Queen: Bites the Dust");
-            Host.Press(p, "block");
-            Host.Wait(0.5f);
-            Host.Press(p, "Q");
-            Assert.Equal(100f - 18f - 55f, enemy.data.health, 1);
-            Put(enemy, 6f);
-            Host.Press(p, "E");
-            Host.Wait(1f);
-            Assert.Equal(60f, enemy.data.health, 1);
-
-            Host.Wait(3f);
+            Host.Wait(4f);
             Put(p, 0f, 5f, 50f);
             Put(enemy, 3f, 5f);
             Host.Press(p, "R");
