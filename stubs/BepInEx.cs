@@ -23,14 +23,13 @@ namespace BepInEx
     {
         public string GUID { get; }
         public string Name { get; }
-        public string Version { get; }
-        public BepInPlugin(string GUID, string Name, string Version) { this.GUID = GUID; this.Name = Name; this.Version = Version; }
+        public BepInPlugin(string GUID, string Name, string Version) { this.GUID = GUID; this.Name = Name; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class BepInDependency : Attribute
     {
-        public enum DependencyFlags { HardDependency = 1, SoftDependency = 2 }
+        public enum DependencyFlags { HardDependency = 1 }
         public BepInDependency(string DependencyGUID, DependencyFlags Flags = DependencyFlags.HardDependency) { }
     }
 
@@ -76,14 +75,13 @@ namespace BepInEx.Configuration
     public sealed class ConfigEntry<T> : ConfigEntryBase
     {
         private T value;
-        public T DefaultValue { get; }
 
-        internal ConfigEntry(T defaultValue) { DefaultValue = value = defaultValue; }
+        internal ConfigEntry(T defaultValue) { value = defaultValue; DefaultText = Format(defaultValue); }
 
         public T Value => value;
 
         internal override string Text => Format(value);
-        internal override string DefaultText => Format(DefaultValue);
+        internal override string DefaultText { get; }
         private static string Format(T v) => v is bool b ? (b ? "true" : "false") : Convert.ToString(v, CultureInfo.InvariantCulture);
 
         internal override bool Parse(string text)

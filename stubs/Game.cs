@@ -301,10 +301,9 @@ public class CardThemeColor
 public class CardInfo : MonoBehaviour
 {
     public enum Rarity { Common, Uncommon, Rare }
-    public string cardName, cardDescription;
+    public string cardName;
     public bool allowMultiple = true;
     public Rarity rarity;
-    public CardThemeColor.CardThemeColorType colorTheme;
     public CardInfoStat[] cardStats = new CardInfoStat[0];
     public GameObject cardArt;
 }

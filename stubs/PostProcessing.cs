@@ -1,14 +1,11 @@
 // Stand-in for Unity's post-processing stack: layers, quick volumes and the colour-grading
 // settings the time stop fades in, as data only.
-using System.Collections.Generic;
 
 namespace UnityEngine.Rendering.PostProcessing
 {
     public class ParameterOverride<T>
     {
-        public T value;
-        public bool overrideState;
-        public void Override(T x) { overrideState = true; value = x; }
+        public void Override(T x) { }
     }
 
     public sealed class BoolParameter : ParameterOverride<bool> { }
@@ -33,8 +30,6 @@ namespace UnityEngine.Rendering.PostProcessing
     public class PostProcessVolume : MonoBehaviour
     {
         public float weight = 1f;
-        public float priority;
-        public readonly List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
     }
 
     public sealed class PostProcessManager
@@ -45,8 +40,6 @@ namespace UnityEngine.Rendering.PostProcessing
         {
             var go = new GameObject("Quick Volume") { layer = layer };
             var volume = go.AddComponent<PostProcessVolume>();
-            volume.priority = priority;
-            volume.settings.AddRange(settings);
             return volume;
         }
     }
@@ -55,7 +48,6 @@ namespace UnityEngine.Rendering.PostProcessing
     {
         public static void DestroyVolume(PostProcessVolume volume, bool destroyProfile, bool destroyGameObject = false)
         {
-            if (destroyProfile) volume.settings.Clear();
             Object.Destroy(destroyGameObject ? (Object)volume.gameObject : volume);
         }
     }

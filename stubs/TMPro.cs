@@ -4,7 +4,7 @@ using UnityEngine;
 namespace TMPro
 {
     [System.Flags]
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2 }
+    public enum FontStyles { Bold = 1, Italic = 2 }
     public enum TextAlignmentOptions { Center, Right, Top }
     public enum TextOverflowModes { Overflow, Ellipsis }
 

@@ -123,9 +123,7 @@ namespace UnboundLib.Cards
             CustomCard card = go.AddComponent<T>();
             card.SetupCard(info, gun, apply, stats, block);
             info.cardName = card.GetTitle();
-            info.cardDescription = card.GetDescription();
             info.rarity = card.GetRarity();
-            info.colorTheme = card.GetTheme();
             info.cardStats = card.GetStats();
             info.cardArt = card.GetCardArt();
             CardChoice.cards.Add(info);

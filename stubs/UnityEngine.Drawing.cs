@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public enum TextureFormat { RGBA32 }
     public enum FilterMode { Point, Bilinear }
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay }
 
     public class Texture2D : Object
     {
@@ -48,13 +48,8 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture.name };
+            new Sprite { name = texture.name };
     }
 
     public class Renderer : Component
@@ -86,12 +81,10 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
         internal float[] data;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
+            new AudioClip { name = name, samples = lengthSamples, data = new float[lengthSamples * channels] };
 
         public bool SetData(float[] samples, int offsetSamples)
         {

@@ -18,7 +18,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
 
         public static void Destroy(Object obj) => EngineLoop.QueueDestroy(obj);
         public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
@@ -59,8 +58,6 @@ namespace UnityEngine
         internal bool keep;
         private bool active = true;
         public int layer;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] types)
         {

@@ -12,8 +12,8 @@ namespace UnityEngine.UI
     public class Image : Behaviour
     {
         public enum Type { Simple, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial360 }
-        public enum Origin360 { Bottom, Right, Top, Left }
+        public enum FillMethod { Horizontal, Radial360 }
+        public enum Origin360 { Bottom, Right, Top }
 
         public Sprite sprite;
         public Color color = Color.white;
