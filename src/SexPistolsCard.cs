@@ -103,8 +103,8 @@ namespace BizarreJoJoStands
             foreach (MoveTransform m in OwnBullets())
             {
                 Player t = NearestEnemyTo(m.transform.position, 40f);
-                // Stops at the first bullet with no enemy within 40 units.
-                if (t == null) break;
+                // A bullet with no enemy within 40 units flies on as it was.
+                if (t == null) continue;
                 Vector2 out2 = ((Vector2)t.transform.position - (Vector2)m.transform.position).normalized;
                 // Only the direction changes; speed is kept.
                 m.velocity = (Vector3)(out2 * ((Vector2)m.velocity).magnitude);

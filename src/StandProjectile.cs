@@ -305,7 +305,7 @@ namespace BizarreJoJoStands
             if (!sticks) { Destroy(gameObject); return; }
             // Pulled 0.15 units back along the flight path onto the near side of the wall, so the
             // blade shows where it struck.
-            transform.position = wall.point + vel.normalized * 0.15f;
+            transform.position = wall.point - vel.normalized * 0.15f;
             stuck = true;
             stuckTo = wall.collider.transform;
             stuckAt = stuckTo.InverseTransformPoint(transform.position);

@@ -105,7 +105,7 @@ namespace BizarreJoJoStands
 
         public static void End()
         {
-            if (active != null) Destroy(active.gameObject);
+            if (active != null) DestroyImmediate(active.gameObject);
             active = null;
         }
 

@@ -92,6 +92,13 @@ namespace Tests
             var enemy = Host.AddPlayer(1, 6f, 4f);
             var shooter = Host.AddPlayer(1, -5f, 0f);
             var p = WithStand("Sex Pistols");
+            // A bullet far from every enemy, fired first, is left alone and the later one still turns.
+            Put(p, -100f);
+            Host.Aim(p, 0f, -1f);
+            Host.Press(p, "fire");
+            Host.Wait(0.4f);
+            Put(p, 0f);
+            Host.Aim(p, 1f, 0f);
             Host.Press(p, "fire");
             Host.Wait(0.05f);
             Host.Press(p, "block");
@@ -108,7 +115,7 @@ namespace Tests
             Host.Aim(p, 6f, 4f);
             Host.Press(p, "E");
             Assert.Equal(6, Object.FindObjectsOfType<StandProjectile>().Length);
-            Assert.True(Object.FindObjectsOfType<MoveTransform>().Single(m => m.GetComponent<ProjectileHit>()?.ownPlayer == p).velocity.y < 0f);
+            Assert.True(Object.FindObjectsOfType<MoveTransform>().Single(m => m.GetComponent<ProjectileHit>()?.ownPlayer == p && m.transform.position.x > -50f).velocity.y < 0f);
             Host.Wait(0.3f);
             Assert.True(enemy.data.health < 45f - 12f);
 

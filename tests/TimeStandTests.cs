@@ -75,6 +75,12 @@ namespace Tests
             Assert.True(enemy.data.isStunned);
             Host.Press(p, "T");
             Assert.True(TimeStop.IsFrozen(enemy));
+
+            // A second stop begun inside the first keeps the enemy held.
+            var ally = WithStand("Star Platinum", -3f, 0, pad: true);
+            Host.Press(ally, "DPadDown");
+            Host.Wait(0.1f);
+            Assert.True(TimeStop.IsFrozen(enemy));
         }
 
         [Fact]
