@@ -35,10 +35,8 @@ namespace BizarreJoJoStands
                         Hit(enemy, Vector2.up, 40f);
                         StandNet.SendPush(enemy, Vector2.up * 22f, 0.2f);
                     }
-                    // Rewinds position and restores lost health from about 4 seconds ago; history
-                    // only keeps RewindTime plus 0.5s, so longer values fall back to the oldest
-                    // entry.
-                    Rewind(4f);
+                    // Rewinds position and restores lost health from about RewindTime seconds ago.
+                    Rewind(RewindTime);
                 });
         }
     }

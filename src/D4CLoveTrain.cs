@@ -36,7 +36,7 @@ namespace BizarreJoJoStands
                 CardArt.Stat(true, "Block cooldown", "-15%"),
                 Slot("Block", "DOJAAA barrage"),
                 Slot("Q", "Dimension swap"),
-                Slot("E", "Love Train " + 3f.ToString("0.#") + "s"),
+                Slot("E", "Love Train " + D4CLoveTrainStand.TrainTime.ToString("0.#") + "s"),
                 Slot("R", "Spears of light")
             };
         }

@@ -16,10 +16,6 @@ namespace BizarreJoJoStands
 		{
 			Barrage(dir, 8f, 26f, 3.2f, 60f, null);
 		}
-		/// <summary>
-		/// Not read anywhere here; the Love Train ability passes its own 3f, so changing this alone
-		/// changes nothing.
-		/// </summary>
 		public const float TrainTime = 3f;
 
 		private static readonly StandLook look = new StandLook
@@ -37,9 +33,8 @@ namespace BizarreJoJoStands
 		{
 			AddAbility("Dimension swap", 10f, delegate (Vector2 dir)
 			{
-				// Relies on the 15f EnemyWithin check below so NearestEnemy finds a target; both
-				// radii must stay equal.
-				Player player = NearestEnemy(15f);
+				// Relies on the EnemyWithin check below so NearestEnemy finds a target.
+				Player player = NearestEnemy(SwapRange);
 				// Both positions are captured before either move is sent, so the second move still
 				// uses the caster's old spot.
 				Vector2 a = Pos;
@@ -56,12 +51,11 @@ namespace BizarreJoJoStands
 				// Caster and target swap places: each is sent to the other's captured position.
 				StandNet.SendMove(base.player, pos);
 				StandNet.SendMove(player, a);
-			}, EnemyWithin(15f));
+			}, EnemyWithin(SwapRange));
 			AddAbility("Love Train", 24f, delegate
 			{
 				Shout("LOVE TRAIN");
-				// Duration is written as 3f here rather than TrainTime.
-				StandNet.SendReturnToZero(base.player, 3f, "MISFORTUNE ELSEWHERE");
+				StandNet.SendReturnToZero(base.player, TrainTime, "MISFORTUNE ELSEWHERE");
 			}, null);
 			AddAbility("Spears of light", 10f, delegate (Vector2 dir)
 			{

@@ -36,7 +36,7 @@ namespace BizarreJoJoStands
 				CardArt.Stat(true, "Health", StandCard<GoldExperienceRequiemStand>.Pct(HealthBonus)),
 				CardArt.Stat(true, "Damage", StandCard<GoldExperienceRequiemStand>.Pct(DamageBonus)),
 				StandCard<GoldExperienceRequiemStand>.Slot("Block", "MUDA barrage"),
-				StandCard<GoldExperienceRequiemStand>.Slot("Q", "Return to Zero " + 3f.ToString("F0") + "s"),
+				StandCard<GoldExperienceRequiemStand>.Slot("Q", "Return to Zero " + GoldExperienceRequiemStand.ZeroTime.ToString("F0") + "s"),
 				StandCard<GoldExperienceRequiemStand>.Slot("E", "Life overflow (heal)"),
 				StandCard<GoldExperienceRequiemStand>.Slot("R", "Scarab swarm")
 			};
@@ -77,17 +77,13 @@ namespace BizarreJoJoStands
 			});
 		}
 
-		/// <summary>
-		/// Not read here; the ability and card text each pass 3f directly.
-		/// </summary>
 		public const float ZeroTime = 3f;
 
 		protected override void DefineAbilities()
 		{
 			AddAbility("Return to Zero", 24f, delegate (Vector2 dir)
 			{
-				// Uses the same 3 s as the card text; change them together.
-				StandNet.SendReturnToZero(player, 3f, "RETURN TO ZERO");
+				StandNet.SendReturnToZero(player, ZeroTime, "RETURN TO ZERO");
 			}, null);
 			AddAbility("Life overflow", 16f, delegate (Vector2 dir)
 			{

@@ -87,9 +87,7 @@ namespace BizarreJoJoStands
 				Vector2 normalized = ((Vector2)player.transform.position - Pos).normalized;
 				Shout("\"FLY BACKWARDS AT 70 KM/H\"", (Vector2)player.transform.position + Vector2.up * 2f);
 				StandNet.SendStun(player, 0.6f);
-				// WriteRange also serves as the upward push, so changing the range changes the
-				// lift too.
-				StandNet.SendPush(player, normalized * 45f + Vector2.up * WriteRange, 0.35f);
+				StandNet.SendPush(player, normalized * 45f + Vector2.up * 10f, 0.35f);
 			}, EnemyWithin(WriteRange));
 			AddAbility("Cannot move", 16f, delegate (Vector2 dir)
 			{

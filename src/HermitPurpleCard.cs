@@ -87,14 +87,11 @@ namespace BizarreJoJoStands
 				Player player = NearestEnemy(LashRange);
 				Vector2 normalized = ((Vector2)player.transform.position - Pos).normalized;
 				StandNet.SendLine(Pos, (Vector2)player.transform.position, 0, Look.Body, 0.3f, 0.5f);
-				// Hit and push use -normalized to pull the target toward the caster; the hit
-				// strength reuses LashRange (10).
-				Hit(player, -normalized, LashRange);
+				// Hit and push use -normalized to pull the target toward the caster.
+				Hit(player, -normalized, 10f);
 				StandNet.SendPush(player, -normalized * 30f + Vector2.up * 6f, 0.25f);
 			}, EnemyWithin(LashRange));
-			// LashRange is passed as this ability's cooldown, so changing the lash range changes
-			// this cooldown.
-			AddAbility("Sunlight Yellow Overdrive", LashRange, delegate (Vector2 dir)
+			AddAbility("Sunlight Yellow Overdrive", 10f, delegate (Vector2 dir)
 			{
 				Shout("SUNLIGHT YELLOW OVERDRIVE!");
 				foreach (Player target in Punch(dir, 32f, 2.8f, 55f, 20f))

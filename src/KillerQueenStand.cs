@@ -60,7 +60,7 @@ namespace BizarreJoJoStands
             }
             else
             {
-                SendBomb(-1, Pos);
+                SendBomb(GroundBomb, Pos);
             }
         }
 

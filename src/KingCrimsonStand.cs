@@ -64,7 +64,7 @@ namespace BizarreJoJoStands
                     // direction.
                     Hit(target, -toward, 35f);
                     StandNet.SendPush(target, -toward * 20f + Vector2.up * 6f, 0.18f);
-                    Shout("YOU'RE ALREADY DEAD", tpos + Vector2.up * EraseTime);
+                    Shout("YOU'RE ALREADY DEAD", tpos + Vector2.up * 2.5f);
                 }, EnemyWithin(12f));
         }
     }

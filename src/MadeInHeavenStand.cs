@@ -52,12 +52,10 @@ namespace BizarreJoJoStands
 
         protected override void DefineAbilities()
         {
-            // DashDamage (25) also serves as this cooldown and as the ring size below, so changing
-            // the dash damage changes these too.
-            AddAbility("Accelerate", DashDamage,
+            AddAbility("Accelerate", 25f,
                 dir =>
                 {
-                    Ring(Pos, 0.5f, DashDamage, 0.8f);
+                    Ring(Pos, 0.5f, 25f, 0.8f);
                     StandNet.SendShout(Pos + Vector2.up * 2.5f, "MADE IN HEAVEN!", new Color(0.85f, 0.95f, 1f), 9f);
                     foreach (Player ally in new List<Player>(Allies(includeSelf: true)))
                     {

@@ -32,17 +32,13 @@ namespace BizarreJoJoStands
         {
             Barrage(dir, 6f, 20f, 3f, 60f, delegate(Player target, bool last)
             {
-                // dir * SoftenRange reuses the range constant as push strength, so changing the
-                // range also changes this push.
-                if (last) StandNet.SendPush(target, dir * SoftenRange + Vector2.up * 30f, .2f);
+                if (last) StandNet.SendPush(target, dir * 10f + Vector2.up * 30f, .2f);
             }, 0f);
         }
 
         protected override void DefineAbilities()
         {
-            // The second argument is the cooldown, here SoftenRange, so the range constant also
-            // sets a 10 second cooldown.
-            AddAbility("Soften", SoftenRange, delegate
+            AddAbility("Soften", 10f, delegate
             {
                 var target = NearestEnemy(SoftenRange);
                 // Push direction away from the stand; zero if the target stands exactly at Pos.

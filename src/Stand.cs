@@ -112,7 +112,7 @@ namespace BizarreJoJoStands
         /// Only the first four declared abilities are reachable, one per D-pad slot. Any further
         /// AddAbility calls are stored but never polled or shown.
         /// </summary>
-        public int AbilityCount => Mathf.Min(abilities.Count, 4);
+        public int AbilityCount => Mathf.Min(abilities.Count, Slots);
 
         public string AbilityName(int i) => abilities[i].Name;
 
@@ -439,7 +439,7 @@ namespace BizarreJoJoStands
                 // units.
                 reach *= Mathf.Clamp(Mathf.Sqrt(Mathf.Max(0.01f, gun.projectileSpeed)), 0.8f, 1.6f);
                 // Knockback scales the push within 0.3–3×.
-                push *= Mathf.Clamp(gun.knockback, BaseFireInterval, 3f);
+                push *= Mathf.Clamp(gun.knockback, 0.3f, 3f);
                 slow = gun.slow;
             }
             // The jab cooldown is set before the punches run, so extra presses during the Repeat
@@ -731,7 +731,7 @@ namespace BizarreJoJoStands
         }
 
         private Vector3 LungePosition(float scale) =>
-            player.transform.position + (Vector3)(lungeDir * 1.3f * scale) + Vector3.up * BaseFireInterval * scale;
+            player.transform.position + (Vector3)(lungeDir * 1.3f * scale) + Vector3.up * 0.3f * scale;
         protected virtual float IdleAlpha => 0.6f;
         protected virtual float BodyScale => 1f;
 
@@ -777,7 +777,7 @@ namespace BizarreJoJoStands
             sr.sortingOrder = 42;
             obj.transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);
             obj.transform.localScale = Vector3.one * scale * size;
-            Vector3 from = LungePosition(scale) - (Vector3)(dir * BaseFireInterval * scale)
+            Vector3 from = LungePosition(scale) - (Vector3)(dir * 0.3f * scale)
                 + (Vector3)(side * UnityEngine.Random.Range(-0.4f, 0.4f) * scale);
             obj.transform.position = from;
             sr.color = Color.Lerp(Look.Body, Color.white, 0.35f);

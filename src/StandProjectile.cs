@@ -113,9 +113,7 @@ namespace BizarreJoJoStands
                     speed = 20f; p.damage = 12f; p.radius = 0.3f; p.life = 3f;
                     sr.sprite = StandSprites.Emerald(); sr.color = new Color(1f, 0.85f, 0.35f);
                     p.homeRange = 20f; p.homeTurn = 4f;
-                    // This scales the beetle by StuckTime, so changing that constant also resizes
-                    // the beetle.
-                    obj.transform.localScale = Vector3.one * StuckTime;
+                    obj.transform.localScale = Vector3.one * 1.2f;
                     break;
                 case ProjectileKind.Capsule:
                     speed = 18f; p.damage = 8f; p.radius = 0.35f; p.life = 1.8f;

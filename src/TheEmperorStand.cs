@@ -55,8 +55,7 @@ namespace BizarreJoJoStands
                 Volley(ProjectileKind.Tracer, dir, 70f, 7);
             });
 
-            // The cooldown reuses HomingRange (12 seconds), while the target range is AmbushRange.
-            AddAbility("Ambush", HomingRange, delegate
+            AddAbility("Ambush", 12f, delegate
             {
                 var target = NearestEnemy(AmbushRange);
                 var at = (Vector2)target.transform.position;
@@ -70,7 +69,7 @@ namespace BizarreJoJoStands
                 StandNet.SendRing(spot, Look.Glow, 0.2f, 1.2f, 0.3f, false);
                 Shout("THE EMPEROR!");
                 // The volley is fired from the ambush spot back toward the target.
-                StandNet.SendVolley(player, ProjectileKind.Tracer, spot, Deg(at - spot), AmbushRange, 3);
+                StandNet.SendVolley(player, ProjectileKind.Tracer, spot, Deg(at - spot), 20f, 3);
             }, canUse: EnemyWithin(AmbushRange));
         }
 

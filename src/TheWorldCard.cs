@@ -14,11 +14,9 @@ namespace BizarreJoJoStands
 
         protected override void Stats(CardInfo cardInfo, Gun gun, CharacterStatModifiers statModifiers, Block block)
         {
-            // Literals here match HealthBonus and DamageBonus; changing one without the other
-            // makes the card face disagree with the stats.
-            statModifiers.health = 1.15f;
+            statModifiers.health = HealthBonus;
 
-            gun.damage = 1.15f;
+            gun.damage = DamageBonus;
         }
 
         protected override string GetDescription() => "DIO's Stand. Time itself bows to it.";
@@ -36,7 +34,7 @@ namespace BizarreJoJoStands
                 Slot("Q", "Knife throw"),
                 Slot("E", "Stopped-time step"),
                 Slot("R", "Road roller"),
-                Slot("T", "ZA WARUDO " + 3f.ToString("0.#") + "s"),
+                Slot("T", "ZA WARUDO " + TheWorldStand.StopTime.ToString("0.#") + "s"),
             };
         }
     }

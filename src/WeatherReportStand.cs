@@ -85,8 +85,7 @@ namespace BizarreJoJoStands
                 Hit(target, Vector2.down, 32f);
                 StandNet.SendStun(target, 0.4f);
             }, EnemyWithin(BoltRange));
-            // The second argument is the cooldown, so Heavy Weather waits 18 s.
-            AddAbility("Heavy Weather", BoltRange, dir =>
+            AddAbility("Heavy Weather", 18f, dir =>
             {
                 Shout("HEAVY WEATHER");
                 // The ring is drawn at the scaled WeatherRange, so its size matches the slow
@@ -99,7 +98,7 @@ namespace BizarreJoJoStands
             AddAbility("Gale", 12f, dir =>
             {
                 Shout("WEATHER REPORT");
-                Ring(Pos, 0.5f, Reach(6f), 0.4f);
+                Ring(Pos, 0.5f, Reach(GaleRange), 0.4f);
                 // Copies the enemy list before the loop, so the pushes act on a fixed snapshot.
                 foreach (var e in new List<Player>(EnemiesWithin(GaleRange)))
                 {
@@ -110,7 +109,7 @@ namespace BizarreJoJoStands
                 }
                 // The bullet wipe uses the same scaled 6-unit radius as the ring, and a 180° arc
                 // around dir.
-                StandNet.SendEraseBullets(player, Pos, dir, Reach(6f), 180f);
+                StandNet.SendEraseBullets(player, Pos, dir, Reach(GaleRange), 180f);
             });
         }
     }
