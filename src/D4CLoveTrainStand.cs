@@ -34,28 +34,23 @@ namespace BizarreJoJoStands
 			AddAbility("Dimension swap", 10f, delegate (Vector2 dir)
 			{
 				// Relies on the EnemyWithin check below so NearestEnemy finds a target.
-				Player player = NearestEnemy(SwapRange);
+				Player target = NearestEnemy(SwapRange);
 				// Both positions are captured before either move is sent, so the second move still
 				// uses the caster's old spot.
 				Vector2 a = Pos;
-				Vector2 pos = player.transform.position;
-				Vector2[] array = new Vector2[2]
+				Vector2 b = target.transform.position;
+				foreach (Vector2 spot in new[] { a, b })
 				{
-					a,
-					pos
-				};
-				foreach (Vector2 pos2 in array)
-				{
-					StandNet.SendRing(pos2, new Color(1f, 0.95f, 0.7f, 0.8f), 1.6f, 0.2f, 0.4f, false);
+					StandNet.SendRing(spot, new Color(1f, 0.95f, 0.7f, 0.8f), 1.6f, 0.2f, 0.4f, false);
 				}
 				// Caster and target swap places: each is sent to the other's captured position.
-				StandNet.SendMove(base.player, pos);
-				StandNet.SendMove(player, a);
+				StandNet.SendMove(player, b);
+				StandNet.SendMove(target, a);
 			}, EnemyWithin(SwapRange));
 			AddAbility("Love Train", 24f, delegate
 			{
 				Shout("LOVE TRAIN");
-				StandNet.SendReturnToZero(base.player, TrainTime, "MISFORTUNE ELSEWHERE");
+				StandNet.SendReturnToZero(player, TrainTime, "MISFORTUNE ELSEWHERE");
 			}, null);
 			AddAbility("Spears of light", 10f, delegate (Vector2 dir)
 			{

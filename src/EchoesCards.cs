@@ -31,10 +31,10 @@ namespace BizarreJoJoStands
 			return new CardInfoStat[]
 			{
 				CardArt.Stat(true, "Block cooldown", "-15%"),
-				StandCard<EchoesStand>.Slot("Block", "Heavy punch (pins)"),
-				StandCard<EchoesStand>.Slot("Q", "3 FREEZE (area)"),
-				StandCard<EchoesStand>.Slot("E", "Act 2: BOING"),
-				StandCard<EchoesStand>.Slot("R", "Act 1: sound blast")
+				Slot("Block", "Heavy punch (pins)"),
+				Slot("Q", "3 FREEZE (area)"),
+				Slot("E", "Act 2: BOING"),
+				Slot("R", "Act 1: sound blast")
 			};
 		}
 		private const float BlockCooldown = 0.85f;
@@ -85,14 +85,14 @@ namespace BizarreJoJoStands
 			{
 				// NearestEnemy(10f) assumes the EnemyWithin(10f) gate has passed; a larger search
 				// than the gate could pick a target the gate never checked.
-				Player player = NearestEnemy(10f);
+				Player target = NearestEnemy(10f);
 				// Direction runs from the stand to the target, so the hit and push send the target
 				// away from the caster.
-				Vector2 normalized = ((Vector2)player.transform.position - Pos).normalized;
-				StandNet.SendShout((Vector2)player.transform.position + Vector2.up * 2f, "BOING!", new Color(1f, 0.6f, 0.7f), 8f);
-				Hit(player, normalized, 12f);
+				Vector2 away = ((Vector2)target.transform.position - Pos).normalized;
+				StandNet.SendShout((Vector2)target.transform.position + Vector2.up * 2f, "BOING!", new Color(1f, 0.6f, 0.7f), 8f);
+				Hit(target, away, 12f);
 				// Push is 35 units along the away direction plus 10 upward, for 0.25 s.
-				StandNet.SendPush(player, normalized * 35f + Vector2.up * 10f, 0.25f);
+				StandNet.SendPush(target, away * 35f + Vector2.up * 10f, 0.25f);
 			}, EnemyWithin(10f));
 			AddAbility("Sound blast", 9f, delegate (Vector2 dir)
 			{
@@ -106,14 +106,14 @@ namespace BizarreJoJoStands
 				Shout("DOOOM");
 				// Enemies() is copied into a new list before looping, so the loop walks a snapshot
 				// of that collection.
-				foreach (Player player in new List<Player>(Enemies()))
+				foreach (Player enemy in new List<Player>(Enemies()))
 				{
 					// Only enemies within 5 units and 45 degrees of dir are struck.
-					if (InArc(dir, player, 5f, 45f))
+					if (InArc(dir, enemy, 5f, 45f))
 					{
-						Hit(player, dir, 8f);
-						StandNet.SendPush(player, dir * 20f + Vector2.up * 4f, 0.2f);
-						StandNet.SendSlow(player, 0.6f);
+						Hit(enemy, dir, 8f);
+						StandNet.SendPush(enemy, dir * 20f + Vector2.up * 4f, 0.2f);
+						StandNet.SendSlow(enemy, 0.6f);
 					}
 				}
 			}, null);
@@ -155,11 +155,11 @@ namespace BizarreJoJoStands
 		{
 			return new CardInfoStat[]
 			{
-				CardArt.Stat(true, "Movement speed", StandCard<EchoesAct1Stand>.Pct(SpeedBonus)),
-				StandCard<EchoesAct1Stand>.Slot("Block", "Tail whip"),
-				StandCard<EchoesAct1Stand>.Slot("Q", "Stuck sound (slow)"),
-				StandCard<EchoesAct1Stand>.Slot("E", "Tail dash"),
-				StandCard<EchoesAct1Stand>.Slot("R", "Sound wall")
+				CardArt.Stat(true, "Movement speed", Pct(SpeedBonus)),
+				Slot("Block", "Tail whip"),
+				Slot("Q", "Stuck sound (slow)"),
+				Slot("E", "Tail dash"),
+				Slot("R", "Sound wall")
 			};
 		}
 	}
@@ -194,17 +194,17 @@ namespace BizarreJoJoStands
 			AddAbility("Stuck sound", 9f, delegate (Vector2 dir)
 			{
 				// Target search and gate both use 10f, so the target is always found.
-				Player player = NearestEnemy(10f);
-				StandNet.SendShout((Vector2)player.transform.position + Vector2.up * 2f, "BOOM BOOM BOOM", new Color(0.8f, 1f, 0.85f), 6f);
-				Hit(player, Vector2.up, 8f);
-				StandNet.SendSlow(player, 0.7f);
-				StandNet.SendStun(player, 0.5f);
+				Player target = NearestEnemy(10f);
+				StandNet.SendShout((Vector2)target.transform.position + Vector2.up * 2f, "BOOM BOOM BOOM", new Color(0.8f, 1f, 0.85f), 6f);
+				Hit(target, Vector2.up, 8f);
+				StandNet.SendSlow(target, 0.7f);
+				StandNet.SendStun(target, 0.5f);
 			}, EnemyWithin(10f));
 			AddAbility("Tail dash", 5f, delegate (Vector2 dir)
 			{
 				Lunge(dir);
 				// The caster pushes itself forward 32 units and up 6 while the lunge plays.
-				StandNet.SendPush(base.player, dir * 32f + Vector2.up * 6f, 0.25f);
+				StandNet.SendPush(player, dir * 32f + Vector2.up * 6f, 0.25f);
 			}, null);
 			AddAbility("Sound wall", 9f, delegate (Vector2 dir)
 			{
@@ -214,13 +214,13 @@ namespace BizarreJoJoStands
 					StandNet.SendRing(Pos + dir * (i * 1.4f), new Color(0.8f, 1f, 0.85f, 0.8f), 0.4f, 0.6f + i * 0.4f, 0.35f, false);
 				}
 				Shout("DOOOM");
-				foreach (Player player in new List<Player>(Enemies()))
+				foreach (Player enemy in new List<Player>(Enemies()))
 				{
-					if (InArc(dir, player, 5f, 45f))
+					if (InArc(dir, enemy, 5f, 45f))
 					{
-						Hit(player, dir, 8f);
-						StandNet.SendPush(player, dir * 20f + Vector2.up * 4f, 0.2f);
-						StandNet.SendSlow(player, 0.6f);
+						Hit(enemy, dir, 8f);
+						StandNet.SendPush(enemy, dir * 20f + Vector2.up * 4f, 0.2f);
+						StandNet.SendSlow(enemy, 0.6f);
 					}
 				}
 			}, null);
@@ -254,10 +254,10 @@ namespace BizarreJoJoStands
 			return new CardInfoStat[]
 			{
 				CardArt.Stat(true, "Block cooldown", "-10%"),
-				StandCard<EchoesAct2Stand>.Slot("Block", "Tail slap"),
-				StandCard<EchoesAct2Stand>.Slot("Q", "BOING (knock away)"),
-				StandCard<EchoesAct2Stand>.Slot("E", "SIZZLE (burn)"),
-				StandCard<EchoesAct2Stand>.Slot("R", "BOING trap")
+				Slot("Block", "Tail slap"),
+				Slot("Q", "BOING (knock away)"),
+				Slot("E", "SIZZLE (burn)"),
+				Slot("R", "BOING trap")
 			};
 		}
 	}
@@ -289,24 +289,24 @@ namespace BizarreJoJoStands
 		{
 			AddAbility("BOING", 8f, delegate (Vector2 dir)
 			{
-				Player player = NearestEnemy(10f);
-				Vector2 normalized = ((Vector2)player.transform.position - Pos).normalized;
-				StandNet.SendShout((Vector2)player.transform.position + Vector2.up * 2f, "BOING!", new Color(1f, 0.6f, 0.7f), 8f);
-				Hit(player, normalized, 12f);
-				StandNet.SendPush(player, normalized * 35f + Vector2.up * 10f, 0.25f);
+				Player target = NearestEnemy(10f);
+				Vector2 away = ((Vector2)target.transform.position - Pos).normalized;
+				StandNet.SendShout((Vector2)target.transform.position + Vector2.up * 2f, "BOING!", new Color(1f, 0.6f, 0.7f), 8f);
+				Hit(target, away, 12f);
+				StandNet.SendPush(target, away * 35f + Vector2.up * 10f, 0.25f);
 			}, EnemyWithin(10f));
 			AddAbility("SIZZLE", 10f, delegate (Vector2 dir)
 			{
-				Player player = NearestEnemy(10f);
-				StandNet.SendShout((Vector2)player.transform.position + Vector2.up * 2f, "SIZZLE", new Color(1f, 0.55f, 0.2f), 8f);
+				Player target = NearestEnemy(10f);
+				StandNet.SendShout((Vector2)target.transform.position + Vector2.up * 2f, "SIZZLE", new Color(1f, 0.55f, 0.2f), 8f);
 				// Burn damage grows with DamageStat from a base of 8, lasting 3 s.
-				Burn.Apply(base.player, player, 8f * DamageStat, 3f, false);
+				Burn.Apply(player, target, 8f * DamageStat, 3f, false);
 			}, EnemyWithin(10f));
 			AddAbility("BOING trap", 8f, delegate (Vector2 dir)
 			{
 				Lunge(Vector2.down);
 				// The trap goes half a unit below the stand, and its radius grows with SizeScale.
-				SoundTrap.Send(base.player, Pos + Vector2.down * 0.5f, 1.6f * SizeScale, 10f, "BOING");
+				SoundTrap.Send(player, Pos + Vector2.down * 0.5f, 1.6f * SizeScale, 10f, "BOING");
 			}, null);
 		}
 	}

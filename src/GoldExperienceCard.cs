@@ -29,11 +29,11 @@ namespace BizarreJoJoStands
 		{
 			return new CardInfoStat[]
 			{
-				CardArt.Stat(true, "Health", StandCard<GoldExperienceStand>.Pct(HealthBonus)),
-				StandCard<GoldExperienceStand>.Slot("Block", "MUDA, life overload"),
-				StandCard<GoldExperienceStand>.Slot("Q", "Life Giver (heal)"),
-				StandCard<GoldExperienceStand>.Slot("E", "Tree roots"),
-				StandCard<GoldExperienceStand>.Slot("R", "Frog shield")
+				CardArt.Stat(true, "Health", Pct(HealthBonus)),
+				Slot("Block", "MUDA, life overload"),
+				Slot("Q", "Life Giver (heal)"),
+				Slot("E", "Tree roots"),
+				Slot("R", "Frog shield")
 			};
 		}
 	}
@@ -82,12 +82,12 @@ namespace BizarreJoJoStands
 			}, null);
 			AddAbility("Tree roots", 12f, delegate (Vector2 dir)
 			{
-				Player player = NearestEnemy(10f);
-				Line(Pos, (Vector2)player.transform.position, 0.35f);
+				Player target = NearestEnemy(10f);
+				Line(Pos, target.transform.position, 0.35f);
 				// The green ring marks where the roots strike at the target's position.
-				StandNet.SendRing((Vector2)player.transform.position, new Color(0.4f, 0.8f, 0.3f, 0.9f), 2f, 0.6f, 0.5f, false);
-				Hit(player, Vector2.up, 10f);
-				StandNet.SendStun(player, 1.2f);
+				StandNet.SendRing(target.transform.position, new Color(0.4f, 0.8f, 0.3f, 0.9f), 2f, 0.6f, 0.5f, false);
+				Hit(target, Vector2.up, 10f);
+				StandNet.SendStun(target, 1.2f);
 			}, EnemyWithin(10f));
 			AddAbility("Frog shield", 18f, delegate (Vector2 dir)
 			{

@@ -33,12 +33,12 @@ namespace BizarreJoJoStands
 		{
 			return new CardInfoStat[]
 			{
-				CardArt.Stat(true, "Health", StandCard<GoldExperienceRequiemStand>.Pct(HealthBonus)),
-				CardArt.Stat(true, "Damage", StandCard<GoldExperienceRequiemStand>.Pct(DamageBonus)),
-				StandCard<GoldExperienceRequiemStand>.Slot("Block", "MUDA barrage"),
-				StandCard<GoldExperienceRequiemStand>.Slot("Q", "Return to Zero " + GoldExperienceRequiemStand.ZeroTime.ToString("F0") + "s"),
-				StandCard<GoldExperienceRequiemStand>.Slot("E", "Life overflow (heal)"),
-				StandCard<GoldExperienceRequiemStand>.Slot("R", "Scarab swarm")
+				CardArt.Stat(true, "Health", Pct(HealthBonus)),
+				CardArt.Stat(true, "Damage", Pct(DamageBonus)),
+				Slot("Block", "MUDA barrage"),
+				Slot("Q", "Return to Zero " + GoldExperienceRequiemStand.ZeroTime.ToString("F0") + "s"),
+				Slot("E", "Life overflow (heal)"),
+				Slot("R", "Scarab swarm")
 			};
 		}
 	}

@@ -33,10 +33,10 @@ namespace BizarreJoJoStands
 			return new CardInfoStat[]
 			{
 				CardArt.Stat(true, "Block cooldown", "-10%"),
-				StandCard<HeavensDoorStand>.Slot("Block", "Book touch (stun)"),
-				StandCard<HeavensDoorStand>.Slot("Q", "\"Fly backwards\""),
-				StandCard<HeavensDoorStand>.Slot("E", "\"Cannot move\""),
-				StandCard<HeavensDoorStand>.Slot("R", "Page storm")
+				Slot("Block", "Book touch (stun)"),
+				Slot("Q", "\"Fly backwards\""),
+				Slot("E", "\"Cannot move\""),
+				Slot("R", "Page storm")
 			};
 		}
 	}
@@ -83,17 +83,17 @@ namespace BizarreJoJoStands
 		{
 			AddAbility("Fly backwards", 12f, delegate (Vector2 dir)
 			{
-				Player player = NearestEnemy(WriteRange);
-				Vector2 normalized = ((Vector2)player.transform.position - Pos).normalized;
-				Shout("\"FLY BACKWARDS AT 70 KM/H\"", (Vector2)player.transform.position + Vector2.up * 2f);
-				StandNet.SendStun(player, 0.6f);
-				StandNet.SendPush(player, normalized * 45f + Vector2.up * 10f, 0.35f);
+				Player target = NearestEnemy(WriteRange);
+				Vector2 away = ((Vector2)target.transform.position - Pos).normalized;
+				Shout("\"FLY BACKWARDS AT 70 KM/H\"", (Vector2)target.transform.position + Vector2.up * 2f);
+				StandNet.SendStun(target, 0.6f);
+				StandNet.SendPush(target, away * 45f + Vector2.up * 10f, 0.35f);
 			}, EnemyWithin(WriteRange));
 			AddAbility("Cannot move", 16f, delegate (Vector2 dir)
 			{
-				Player player = NearestEnemy(WriteRange);
-				Shout("\"CANNOT MOVE\"", (Vector2)player.transform.position + Vector2.up * 2f);
-				StandNet.SendStun(player, 1.6f);
+				Player target = NearestEnemy(WriteRange);
+				Shout("\"CANNOT MOVE\"", (Vector2)target.transform.position + Vector2.up * 2f);
+				StandNet.SendStun(target, 1.6f);
 			}, EnemyWithin(WriteRange));
 			AddAbility("Page storm", 8f, delegate (Vector2 dir)
 			{

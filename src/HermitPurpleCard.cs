@@ -30,12 +30,12 @@ namespace BizarreJoJoStands
 		{
 			return new CardInfoStat[]
 			{
-				CardArt.Stat(true, "Health", StandCard<HermitPurpleStand>.Pct(HealthBonus)),
+				CardArt.Stat(true, "Health", Pct(HealthBonus)),
 				CardArt.Stat(true, "Block cooldown", "-10%"),
-				StandCard<HermitPurpleStand>.Slot("Block", "Hamon vine whip"),
-				StandCard<HermitPurpleStand>.Slot("Q", "Vine lash (pull)"),
-				StandCard<HermitPurpleStand>.Slot("E", "Sunlight Yellow Overdrive"),
-				StandCard<HermitPurpleStand>.Slot("R", "NIGERUNDAYO! (run)")
+				Slot("Block", "Hamon vine whip"),
+				Slot("Q", "Vine lash (pull)"),
+				Slot("E", "Sunlight Yellow Overdrive"),
+				Slot("R", "NIGERUNDAYO! (run)")
 			};
 		}
 	}
@@ -84,12 +84,12 @@ namespace BizarreJoJoStands
 		{
 			AddAbility("Vine lash", 9f, delegate (Vector2 dir)
 			{
-				Player player = NearestEnemy(LashRange);
-				Vector2 normalized = ((Vector2)player.transform.position - Pos).normalized;
-				StandNet.SendLine(Pos, (Vector2)player.transform.position, 0, Look.Body, 0.3f, 0.5f);
-				// Hit and push use -normalized to pull the target toward the caster.
-				Hit(player, -normalized, 10f);
-				StandNet.SendPush(player, -normalized * 30f + Vector2.up * 6f, 0.25f);
+				Player target = NearestEnemy(LashRange);
+				Vector2 away = ((Vector2)target.transform.position - Pos).normalized;
+				StandNet.SendLine(Pos, target.transform.position, 0, Look.Body, 0.3f, 0.5f);
+				// Hit and push use -away to pull the target toward the caster.
+				Hit(target, -away, 10f);
+				StandNet.SendPush(target, -away * 30f + Vector2.up * 6f, 0.25f);
 			}, EnemyWithin(LashRange));
 			AddAbility("Sunlight Yellow Overdrive", 10f, delegate (Vector2 dir)
 			{

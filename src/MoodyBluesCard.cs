@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace BizarreJoJoStands
@@ -58,8 +59,8 @@ namespace BizarreJoJoStands
         /// Rolling position history for every player, keyed by Player and filled only on the owning
         /// client.
         /// </summary>
-        readonly System.Collections.Generic.Dictionary<Player, System.Collections.Generic.List<Sample>> history
-            = new System.Collections.Generic.Dictionary<Player, System.Collections.Generic.List<Sample>>();
+        readonly Dictionary<Player, List<Sample>> history
+            = new Dictionary<Player, List<Sample>>();
 
         float nextSample;
 
@@ -95,7 +96,7 @@ namespace BizarreJoJoStands
             if (player == null || player.data.dead) yield break;
             Ring(at, 0.3f, 2.2f, 0.35f, false);
             // Iterates a copy so that hits altering the enemy set cannot break the loop.
-            foreach (var h in new System.Collections.Generic.List<Player>(Enemies()))
+            foreach (var h in new List<Player>(Enemies()))
             {
                 // Bigger players are easier to catch: the radius grows with 0.4 of their x scale.
                 if (Vector2.Distance(h.transform.position, at) > Reach(1.6f) + h.transform.localScale.x * 0.4f) continue;
@@ -146,10 +147,10 @@ namespace BizarreJoJoStands
             nextSample = Time.time + SampleEvery;
             foreach (Player p in PlayerManager.instance.players)
             {
-                System.Collections.Generic.List<Sample> list;
+                List<Sample> list;
                 // A history list is created the first time a player is seen, even before it has a
                 // valid sample.
-                if (!history.TryGetValue(p, out list)) history[p] = list = new System.Collections.Generic.List<Sample>();
+                if (!history.TryGetValue(p, out list)) history[p] = list = new List<Sample>();
                 Vector2 pos = p.transform.position;
                 // A dead or inactive player has no history to return to; it restarts after
                 // respawn.
@@ -165,7 +166,7 @@ namespace BizarreJoJoStands
         // Where a player was `ago` seconds back: the first sample taken at or after that moment.
         Vector2? PositionAgo(Player p, float ago)
         {
-            System.Collections.Generic.List<Sample> list;
+            List<Sample> list;
             if (p == null || !history.TryGetValue(p, out list) || list.Count == 0) return null;
             float target = Time.time - ago;
             // If history covers half but not all of `ago`, the loop returns the oldest sample, so

@@ -105,9 +105,9 @@ namespace BizarreJoJoStands
                 Player t = NearestEnemyTo(m.transform.position, 40f);
                 // A bullet with no enemy within 40 units flies on as it was.
                 if (t == null) continue;
-                Vector2 out2 = ((Vector2)t.transform.position - (Vector2)m.transform.position).normalized;
+                Vector2 toward = ((Vector2)t.transform.position - (Vector2)m.transform.position).normalized;
                 // Only the direction changes; speed is kept.
-                m.velocity = (Vector3)(out2 * ((Vector2)m.velocity).magnitude);
+                m.velocity = toward * ((Vector2)m.velocity).magnitude;
                 turned++;
             }
             if (turned > 0) PopText.Spawn("PASS!", at + Vector2.up * 2f, new Color(1f, 0.9f, 0.4f), 6f, 0.8f, Vector3.up * 0.6f);
@@ -127,7 +127,7 @@ namespace BizarreJoJoStands
                 Vector2 v = m.velocity;
                 Vector2 want = ((Vector2)t.transform.position - (Vector2)m.transform.position).normalized * v.magnitude;
                 // A magnitude delta of 0 rotates the velocity without changing its length.
-                m.velocity = Vector3.RotateTowards((Vector3)v, (Vector3)want, turnLimit, 0f);
+                m.velocity = Vector3.RotateTowards(v, want, turnLimit, 0f);
             }
         }
 

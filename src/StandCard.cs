@@ -45,7 +45,7 @@ namespace BizarreJoJoStands
 
         }
 
-        protected override string GetTitle() => this.Title;
+        protected override string GetTitle() => Title;
 
         protected override GameObject GetCardArt() => CardArt.Get(ArtKey + "_cardart.png");
 

@@ -83,7 +83,7 @@ namespace BizarreJoJoStands
 
         /// <summary>The first clear spot at the position or a little above it, or null when all of them are
         /// inside a wall.</summary>
-        public static System.Nullable<Vector2> OpenSpot(Vector2 pos, float radius, int mask)
+        public static Vector2? OpenSpot(Vector2 pos, float radius, int mask)
         {
             const float step = 1.2f;
             for (int i = 0; i <= 2; i++)
@@ -98,7 +98,7 @@ namespace BizarreJoJoStands
 
         /// <summary>The furthest clear spot in a direction, rather than the whole distance when the path
         /// is walled. Charge moves need a target that cannot be placed in a wall.</summary>
-        public static System.Nullable<Vector2> FurthestClear(Player p, Vector2 dir, float distance, bool throughWalls)
+        public static Vector2? FurthestClear(Player p, Vector2 dir, float distance, bool throughWalls)
         {
             Vector2 from = p.transform.position;
             int mask = Mask(p);
@@ -109,7 +109,7 @@ namespace BizarreJoJoStands
                 // 1. A distance below 1 always gives null.
                 for (float dist = distance; dist >= 1f; dist -= 0.5f)
                 {
-                    System.Nullable<Vector2> spot = OpenSpot(from + dir * dist, radius, mask);
+                    Vector2? spot = OpenSpot(from + dir * dist, radius, mask);
                     if (spot != null) return spot;
                 }
                 return null;
@@ -117,13 +117,13 @@ namespace BizarreJoJoStands
 
             // Stops at the wall it hits. The space next to that wall is still clear, but the path there
             // passes through the wall itself, so the whole line is checked rather than just the place.
-            System.Nullable<Vector2> best = null;
+            Vector2? best = null;
             Vector2 last = from;
             // Walks outward in 0.5 steps. When the very first step is walled, the result is null
             // rather than the start.
             for (float dist = 0.5f; dist <= distance; dist += 0.5f)
             {
-                System.Nullable<Vector2> spot = OpenSpot(from + dir * dist, radius, mask);
+                Vector2? spot = OpenSpot(from + dir * dist, radius, mask);
                 // The line is checked from the last accepted spot to the new one, which may
                 // already be lifted. The first spot that is walled or cut off ends the walk.
                 if (spot == null || Blocked(last, spot.Value, mask)) break;
