@@ -99,7 +99,7 @@ namespace BizarreJoJoStands
                 nextPuff = Time.time + 0.05f;
                 Vector2 off = Random.insideUnitCircle * radius * 0.85f;
                 Color c = Random.value < 0.5f ? new Color(0.55f, 0.25f, 0.75f, 0.45f) : new Color(0.5f, 0.8f, 0.2f, 0.4f);
-                RingFx.Spawn((Vector3)((Vector2)transform.position + off), c, 0.6f, 1.1f, 0.6f, true);
+                RingFx.Spawn((Vector2)transform.position + off, c, 0.6f, 1.1f, 0.6f, true);
             }
 
             // Puffs show on every instance, but only the owner's instance deals damage.

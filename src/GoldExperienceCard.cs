@@ -58,7 +58,7 @@ namespace BizarreJoJoStands
 
 		protected override void OnBlockMove(Vector2 dir)
 		{
-			// Six hits a pass come from the 6f argument; the callback runs for each target hit.
+			// Each hit deals 6; the callback runs for each target hit.
 			Barrage(dir, 6f, 18f, 3f, 60f, delegate (Player target, bool last)
 			{
 				// Stun and slow are applied only on the last hit of the barrage, not on every hit.

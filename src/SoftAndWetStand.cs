@@ -44,8 +44,7 @@ namespace BizarreJoJoStands
                 StandNet.SendLine(Pos, target.transform.position, 0, Look.Glow, .25f, .4f);
                 StandNet.SendRing(target.transform.position, new Color(0.8f, 0.9f, 1f, 0.9f), 0.3f, 1.6f, 0.4f, false);
                 Shout("PLUNDERED!", target.transform.position + Vector3.up * 2f);
-                // Silence lasts 2.5 seconds; the slow value 0.8 or 0.7 is passed as given, with no
-                // duration here.
+                // Silence lasts 2.5 seconds; the slow of 0.7 takes no duration here.
                 StandNet.SendSilence(target, 2.5f); StandNet.SendSlow(target, 0.7f);
             }, canUse: EnemyWithin(PlunderRange));
 

@@ -217,7 +217,7 @@ namespace BizarreJoJoStands
                 }
                 // Recomputed every half second so several Stands on one player spread out to
                 // different idle anchors when one is added or removed.
-                standIndex = System.Array.IndexOf(player.GetComponents<Stand>(), this);
+                standIndex = Array.IndexOf(player.GetComponents<Stand>(), this);
             }
 
             if (!IsLocal || player.data.dead) return;
@@ -450,10 +450,9 @@ namespace BizarreJoJoStands
             int fired = 0;
             Repeat(hits, 0.06f, () =>
             {
-                Vector2 d = AimDir();
                 // fired is shared by every repetition, so only the first punch deals full
                 // JabDamage.
-                JabHit(d, fired++ == 0 ? JabDamage : JabDamage * 0.5f, reach, push, slow);
+                JabHit(AimDir(), fired++ == 0 ? JabDamage : JabDamage * 0.5f, reach, push, slow);
             });
         }
 
@@ -545,7 +544,7 @@ namespace BizarreJoJoStands
 
         protected void Teleport(Vector2 to, int lineSprite = 0)
         {
-            StandNet.SendLine(Pos, to, lineSprite, lineSprite == 1 ? (Color)Color.white : Look.Glow,
+            StandNet.SendLine(Pos, to, lineSprite, lineSprite == 1 ? Color.white : Look.Glow,
                 lineSprite == 1 ? 1f : 1.2f, 0.6f);
             StandNet.SendMove(player, to);
         }
@@ -571,7 +570,7 @@ namespace BizarreJoJoStands
         {
             float range = Reach(reach);
             bool pushed = false;
-            var seen = new System.Collections.Generic.HashSet<Damagable>();
+            var seen = new HashSet<Damagable>();
             foreach (var c in Physics2D.OverlapCircleAll(Pos, range, StandPhysics.ProjectileMask(player)))
             {
                 // Players and projectiles are skipped here; players take damage through Hit

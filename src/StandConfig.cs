@@ -143,7 +143,7 @@ namespace BizarreJoJoStands
             // The disabled titles are sent as one "|"-joined string, so a title containing "|"
             // would be split on arrival.
             NetworkingManager.RPC_Others(typeof(StandConfig), "RPCA_Sync",
-                CooldownMult, DamageMult, MultipleStands, string.Join("|", new List<string>(disabled).ToArray()));
+                CooldownMult, DamageMult, MultipleStands, string.Join("|", disabled));
         }
 
         [UnboundRPC]

@@ -177,7 +177,7 @@ namespace BizarreJoJoStands
             target.data.healthHandler.Heal(amount);
             Sfx.Play("chime", 0.6f, 1f);
             // The shown number is rounded, so a heal of 12.6 reads "+13".
-            PopText.Spawn("+" + (Mathf.RoundToInt(amount)).ToString(), target.transform.position + Vector3.up * 1.5f, new Color(0.5f, 1f, 0.6f), 5f, 0.7f, Vector3.up * 1.5f);
+            PopText.Spawn("+" + Mathf.RoundToInt(amount), target.transform.position + Vector3.up * 1.5f, new Color(0.5f, 1f, 0.6f), 5f, 0.7f, Vector3.up * 1.5f);
         }
 
         public static void SendStun(Player target, float seconds)

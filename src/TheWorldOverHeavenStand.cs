@@ -98,7 +98,7 @@ namespace BizarreJoJoStands
                 MoveTransform mt = hit.GetComponent<MoveTransform>();
                 if (mt == null) continue;
                 Vector2 toIt = (Vector2)hit.transform.position - Pos;
-                Vector2 vel = (Vector2)mt.velocity;
+                Vector2 vel = mt.velocity;
                 // A projectile is reflected only if it is inside the radius and in front (within
                 // 80° of dir). Within 1.2 units the angle test is waived. A positive dot product
                 // means it already moves along dir, so a projectile that was turned last frame is

@@ -68,7 +68,7 @@ namespace BizarreJoJoStands
             {
                 Lunge(dir);
                 Shout("ACT 2!");
-                // Two homing nails at speed 30. Act 3 fires three at 40.
+                // Two homing nails over a 30-degree spread. Act 3 fires three over 40.
                 Volley(ProjectileKind.HomingNail, dir, 30f, 2);
             });
             AddAbility("Rapid nails", 5f, dir =>

@@ -70,7 +70,7 @@ namespace BizarreJoJoStands
             {
                 Ring(Pos, 0.4f, 3f, 0.4f);
                 Shout("INFINITE ROTATION!");
-                // Uses Volley's default count and speed for the spin nail, unlike the explicit
+                // Uses Volley's default spread and count for the spin nail, unlike the explicit
                 // nail volleys.
                 Volley(ProjectileKind.SpinNail, dir);
             });
